@@ -11,6 +11,7 @@ using PstRemover.Core;
 using PstRemover.loggers;
 using PstRemover.Models;
 using PstRemover.Views;
+using SelvaDex.Models;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
