@@ -456,8 +456,8 @@ namespace PstRemover.ViewModels
         }
 
         /// <summary>
-        /// Also notifies IsDeleteDuplicateKeepOneSelected, because that value is derived from this
-        /// key.
+        /// Also notifies IsDeleteDuplicateKeepOneSelected and IsFolderNameEnabled, because those
+        /// values are derived from this key.
         /// </summary>
         public string? SelectedAction
         {
@@ -467,6 +467,7 @@ namespace PstRemover.ViewModels
                 _selectedAction = value;
                 OnPropertyChanged(nameof(SelectedAction));
                 OnPropertyChanged(nameof(IsDeleteDuplicateKeepOneSelected));
+                OnPropertyChanged(nameof(IsFolderNameEnabled));
             }
         }
 

@@ -1,6 +1,7 @@
 /*
  * User control for the home page that holds an Add Outlook Profile button wired to
- * AddOutlookProfile_Click.
+ * AddOutlookProfile_Click. The handler lets the user pick one of the current user's Outlook
+ * profiles and keeps its name in SelectedProfileName.
  */
 using PstRemover.Models;
 using PstRemover.ViewModels;
@@ -11,6 +12,8 @@ using System.Windows.Controls.Primitives;
 
 using System.Windows.Media.Animation;
 using SelvaDex.Models;
+using SelvaDex.Views;
+using System.Collections.Generic;
 
 
 namespace PstRemover.Views
@@ -31,8 +34,18 @@ namespace PstRemover.Views
         }
 
         private void AddOutlookProfile_Click(object sender, RoutedEventArgs e)
-        {            
+        {
+            List<string> profiles = GetOutlookProfile.GetOutlookProfiles();
+            if (profiles.Count == 0)
+            {
+                MessageBox.Show("No Outlook profile was found.", "BelraRa", MessageBoxButton.OK, MessageBoxImage.Information);
+                return;
+            }
 
+            OutlookProfileWindow profileWindow = new OutlookProfileWindow(profiles);
+            profileWindow.Owner = Application.Current.MainWindow;
+            if (profileWindow.ShowDialog() == true)
+                SelectedProfileName = profileWindow.SelectedProfile;
         }
     }
 }
