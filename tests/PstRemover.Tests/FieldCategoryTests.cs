@@ -23,7 +23,7 @@ namespace PstRemover.Tests
         }
 
         [Fact]
-        public void SelectedFieldsLeaveOutACategoryWithNoneAndResetUntickesOnlyTheShownOne()
+        public void SelectedFieldsLeaveOutACategoryWithNoneAndResetUnticksOnlyTheShownOne()
         {
             FieldCategoryViewModel fields = new FieldCategoryViewModel();
             fields.ShowCategory("Notes");
