@@ -583,11 +583,11 @@ namespace PstRemover.ViewModels
                         _exportedKeepOneKeys.Clear();
                         _countedOriginalDuplicateKeys.Clear();
 
-                        // Counting is skipped only when skipping is off and the action is keep-one
-                        // deletion. In that case no key is looked up and every item that passes
-                        // the filters is copied.
+                        // Counting is skipped only when skipping and general criteria are off and
+                        // the action is keep-one deletion. In that case no key is looked up and
+                        // every item that passes the filters is copied.
                         bool duplicateHandlingEnabled =
-                            _skipDuplicateItems || _duplicateAction != DuplicateAction.DeleteDuplicateKeepOne;
+                            _skipDuplicateItems || _isGeneralCriteria || _duplicateAction != DuplicateAction.DeleteDuplicateKeepOne;
 
                         if (duplicateHandlingEnabled)
                         {
