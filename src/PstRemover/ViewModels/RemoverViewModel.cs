@@ -382,6 +382,9 @@ namespace PstRemover.ViewModels
                     ProcessAllFiles();
                 }, _cts.Token);
 
+                // A stop has already set "Stopped" in ProcessAllFiles; no success state follows.
+                if (IsCancelled()) return;
+
                 // Marshals the final state to the UI thread so bound properties change there;
                 // Progress is forced to 100 whatever count the loop reached.
                 Application.Current.Dispatcher.Invoke(() =>
