@@ -10,10 +10,10 @@ namespace LicenseApi
         FULL,
         EXPIRED,
         DEMO,
-        Professional,
-        LicenseExpired,
-        Registered,
-        Demo
+        Professional = FULL,
+        LicenseExpired = EXPIRED,
+        Registered = FULL,
+        Demo = DEMO
     }
 
     public enum ModuleStatus
