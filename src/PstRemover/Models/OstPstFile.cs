@@ -24,9 +24,9 @@ namespace PstRemover.Models
         private bool _isSelected;
 
         /// <summary>
-        /// Static, so a single value is shared by all instances, and only this assembly can set it.
+        /// Set per file when its store is password protected; only this assembly can set it.
         /// </summary>
-        public static bool IsPasswordProtected { get; internal set; }
+        public bool IsPasswordProtected { get; internal set; }
 
         private bool IsPstCorrupt { get; set; }
         /// <summary>

@@ -62,7 +62,7 @@ namespace PstRemover.ViewModels
         {
             CategoryFields = new Dictionary<string, ObservableCollection<FieldItem>>
             {
-                { "Mail", CreateFields("Mail", "Subject", "Mail Body", "To","From", "CC", "BCC", "Attachment", "Sender Name", "Internet Message ID", "Sent Date", "Recepient Name", "Sender Email", "Sent Date", "Transport Msg Header", "Billing Information") },
+                { "Mail", CreateFields("Mail", "Subject", "Mail Body", "To","From", "CC", "BCC", "Attachment", "Sender Name", "Internet Message ID", "Sent Date", "Recepient Name", "Sender Email", "Transport Msg Header", "Billing Information") },
                 { "Contact", CreateFields("Contact","Full Name", "Email Address", "Mobile Number", "Job Title", "Categories", "Company", "Birthday", "Home Phone Number", "Business Fax Number", "Billing Information", "Subject", "Business Address", "Business Phone", "Location") },
                 { "Calendar", CreateFields("Calendar","Subject", "Start Date", "End Date", "Attachment", "Categories", "To", "CC", "BCC", "From", "Location", "Billing Information", "Creation Time", "Companies", "Last Modification Time") },
                 { "Task", CreateFields("Task","Subject", "Start Date", "Body", "Due Date", "Categories", "Companies", "Status", "Attachment","Actual Work", "Conversion Index", "Conversion Topic", "Billing Information", "Creation Time", "Last Modification Time") },

@@ -144,7 +144,7 @@ namespace PstRemover.ViewModels
                                     // closes the store on every path out, including each continue.
                                     if (fileName.EndsWith(".pst", StringComparison.OrdinalIgnoreCase) && pstStorage.Store.IsPasswordProtected)
                                     {
-                                        OstPstFile.IsPasswordProtected = true;
+                                        file.IsPasswordProtected = true;
 
                                         string password = AskPstPassword(Path.GetFileName(fileName));
 
@@ -165,7 +165,7 @@ namespace PstRemover.ViewModels
                                             continue;
                                         }
 
-                                        OstPstFile.Passwordnew = password;
+                                        file.Password = password;
                                     }
 
                                     // Add raises CollectionChanged, which refreshes IsFilesEmpty

@@ -201,6 +201,10 @@ namespace PstRemover.ViewModels
         /// ThrowIfCancellationRequested throws.
         /// </summary>
         private CancellationTokenSource _cts = new CancellationTokenSource();
+        /// <summary>
+        /// Set by ProcessSingleFile when a file fails; the run then ends as "Failed".
+        /// </summary>
+        private bool _hasFailedFile;
 
         private bool _isProcessing = true;
         public bool IsProcessing
@@ -384,6 +388,8 @@ namespace PstRemover.ViewModels
 
                 // A stop has already set "Stopped" in ProcessAllFiles; no success state follows.
                 if (IsCancelled()) return;
+                // A file that failed partway ends the run in the catch below, as "Failed".
+                if (_hasFailedFile) throw new InvalidOperationException("One or more files could not be processed.");
 
                 // Marshals the final state to the UI thread so bound properties change there;
                 // Progress is forced to 100 whatever count the loop reached.
@@ -414,8 +420,8 @@ namespace PstRemover.ViewModels
             }
             catch (Exception ex)
             {
-                // Errors rethrown by ProcessAllFiles arrive here; only the message text is logged
-                // before the status is set to "Failed".
+                // Errors rethrown by ProcessAllFiles, and a failed file, arrive here; only the
+                // message text is logged before the status is set to "Failed".
                 CLogger.GetObject().WriteLog(ex.Message);
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -491,8 +497,8 @@ namespace PstRemover.ViewModels
                         }
                     });
 
-                    // ProcessSingleFile logs and swallows any error other than cancellation, so a
-                    // failed file still reaches the "Completed" update below and the loop goes on.
+                    // ProcessSingleFile logs and swallows any error other than cancellation and
+                    // marks the row "Failed", which the update below keeps; the loop goes on.
                     ProcessSingleFile(
                      file,
                        gridFile,
@@ -503,7 +509,7 @@ namespace PstRemover.ViewModels
 
                     Application.Current.Dispatcher.Invoke(() =>
                     {
-                        if (gridFile != null)
+                        if (gridFile != null && gridFile.Status != "Failed")
                         {
                             gridFile.Status = "Completed";
                         }
@@ -839,9 +845,14 @@ namespace PstRemover.ViewModels
             }
             catch (Exception ex)
             {
-                // Logs the file path with the full exception; output written so far stays on disk,
-                // and the caller goes on to the next file.
+                // Logs the file path with the full exception and marks the file failed; output
+                // written so far stays on disk, and the caller goes on to the next file.
                 CLogger.GetObject().WriteLog("ProcessSingleFile : " + file.Path + "\r\n" + ex);
+                _hasFailedFile = true;
+                Application.Current.Dispatcher.Invoke(() =>
+                {
+                    if (gridFile != null) gridFile.Status = "Failed";
+                });
             }
         }
 
