@@ -79,7 +79,7 @@ namespace PstRemover
 			{
 				// Choosing No sets e.Cancel so the window stays open, while Yes lets the close
 				// continue.
-				var result = System.Windows.MessageBox.Show("Are you sure you want to exit from the Application?", CToolDetails.ToolTile, MessageBoxButton.YesNo, MessageBoxImage.Information);
+				var result = System.Windows.MessageBox.Show("Are you sure you want to exit from the Application?", CToolDetails.ToolTitle, MessageBoxButton.YesNo, MessageBoxImage.Information);
 
 
 				if (result == MessageBoxResult.No)

@@ -14,7 +14,7 @@ namespace PstRemover.Models
     public class SourceNode : ObservableObject
     {
         private int _itemCount;
-        private bool _isSelectedfile;
+        private bool _isSelected;
         /// <summary>
         /// The owner sets this after initialization, so an IsSelected in an object initializer runs
         /// before any callback exists.
@@ -22,14 +22,14 @@ namespace PstRemover.Models
         public Action<SourceNode, bool>? SelectionChanged { get; set; }
         public bool IsSelected
         {
-            get => _isSelectedfile;
+            get => _isSelected;
             set
             {
                 // Nothing happens unless the value really changes. The callback runs before the
                 // children are updated, and each child's own setter then fires its callback and
                 // recurses. Example: unticking a folder with two ticked children invokes three
                 // callbacks, parent first.
-                if (SetProperty(ref _isSelectedfile, value))
+                if (SetProperty(ref _isSelected, value))
                 {
                     SelectionChanged?.Invoke(this, value);
                     foreach (var child in Children)

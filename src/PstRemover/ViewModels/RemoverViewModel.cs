@@ -455,7 +455,7 @@ namespace PstRemover.ViewModels
 
                     if (rtnStatus == ItemStatus.AlreadyExpired)
                     {
-                        System.Windows.MessageBox.Show(strMessage, CToolDetails.ToolTile, MessageBoxButton.OK, MessageBoxImage.Information);
+                        System.Windows.MessageBox.Show(strMessage, CToolDetails.ToolTitle, MessageBoxButton.OK, MessageBoxImage.Information);
                         break;
                     }
                     _cts.Token.ThrowIfCancellationRequested();
@@ -623,7 +623,7 @@ namespace PstRemover.ViewModels
 
                             if (rtnStatus == ItemStatus.AlreadyExpired)
                             {
-                                System.Windows.MessageBox.Show(strMessage, CToolDetails.ToolTile, MessageBoxButton.OK, MessageBoxImage.Information);
+                                System.Windows.MessageBox.Show(strMessage, CToolDetails.ToolTitle, MessageBoxButton.OK, MessageBoxImage.Information);
                                 break;
                             }
                             _cts.Token.ThrowIfCancellationRequested();

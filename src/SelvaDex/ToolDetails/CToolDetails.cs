@@ -3,10 +3,10 @@ namespace SelvaDex.ToolDetails
     public class CToolDetails
     {
         /// <summary>
-        /// ToolTile is get-only, while every other member here is a public static field that any
+        /// ToolTitle is get-only, while every other member here is a public static field that any
         /// code can reassign.
         /// </summary>
-        public static string ToolTile { get; } = "BelraRa";
+        public static string ToolTitle { get; } = "BelraRa";
         public static int ToolId = 34;
         public static string ToolName = "BelraRa";
         public static int ModuleId = 36;
